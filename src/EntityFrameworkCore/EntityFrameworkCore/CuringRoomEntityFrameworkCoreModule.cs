@@ -3,7 +3,6 @@ using Zalvotia.Ics.CuringRoom.Clients;
 using Zalvotia.Ics.CuringRoom.Records;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
-using Volo.Abp.DependencyInjection;
 using Volo.Abp.EntityFrameworkCore;
 using Volo.Abp.Modularity;
 

@@ -1,4 +1,3 @@
-using Zalvotia.Ics.AlarmClose.Extensions;
 using Zalvotia.Ics.CuringRoom.Alerts;
 using Zalvotia.Ics.CuringRoom.EntityFrameworkCore;
 using Zalvotia.Ics.CuringRoom.Enums;
@@ -6,7 +5,6 @@ using Microsoft.Extensions.Caching.Distributed;
 using Microsoft.Extensions.DependencyInjection;
 using System;
 using System.Threading.Tasks;
-using Volo.Abp.Auditing;
 using Volo.Abp.Caching;
 using Volo.Abp.Domain.Repositories.EntityFrameworkCore;
 using Volo.Abp.EntityFrameworkCore;
