@@ -8,7 +8,6 @@ using Volo.Abp.Modularity;
 using Zalvotia.Ics.CuringRoom.Alerts;
 using Zalvotia.Ics.CuringRoom.Clients;
 using Zalvotia.Ics.CuringRoom.EntityFrameworkCore;
-using Zalvotia.Ics.CuringRoom.Enums;
 using Zalvotia.Ics.CuringRoom.Records;
 
 namespace Zalvotia.Ics.CuringRoom.Example
@@ -41,20 +40,16 @@ namespace Zalvotia.Ics.CuringRoom.Example
                 Console.WriteLine($"record {record.DeviceNo} {record.NodeNo} {record.ClientTime:HH:mm}");
             }
 
-            var alert = await provider.GetRequiredService<ICuringRoomAlertSettingRepository>().InsertAsync(new CuringRoomAlertSetting { Name = "温度过低" });
+            var alertId = Guid.NewGuid();
             var clients = provider.GetRequiredService<ICuringRoomClientRepository>();
-            await clients.InsertAsync(new CuringRoomClient { DeviceNo = "D1", Name = "一号养护室", AlertId = alert.Id, AlertName = alert.Name });
+            await clients.InsertAsync(new CuringRoomClient { DeviceNo = "D1", Name = "一号养护室", AlertId = alertId });
             var client = await clients.GetCacheAsync("D1");
-            Console.WriteLine($"client {client.DeviceNo} {client.Name}, alert clients: {(await clients.GetListByAlertIdAsync(alert.Id)).Count}");
+            Console.WriteLine($"client {client.DeviceNo} {client.Name}, alert clients: {(await clients.GetListByAlertIdAsync(alertId)).Count}");
 
             var alertRecords = provider.GetRequiredService<ICuringRoomAlertRecordRepository>();
             var alertRecord = await alertRecords.GetEmptyAsync();
             alertRecord.ClientId = client.Id;
-            alertRecord.AlertType = CuringRoomAlertType.Temperature;
-            alertRecord.BeginTime = alertRecord.EndTime = DateTime.Now;
             await alertRecords.InsertAsync(alertRecord);
-            await alertRecords.SetCacheAsync("D1", CuringRoomAlertType.Temperature, alertRecord);
-            Console.WriteLine($"cached alert {(await alertRecords.GetCacheAsync("D1", CuringRoomAlertType.Temperature))?.Id == alertRecord.Id}");
             var closed = await alertRecords.SetCloseAsync(alertRecord.Id, true, null, "张工", DateTime.Now, "已处理");
             Console.WriteLine($"alert closed {closed.IsClosed} by {closed.CloserName}: {closed.CloseContent}");
         }

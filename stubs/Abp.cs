@@ -1,9 +1,12 @@
-// 代替 ABP Framework: 这里的包源没有 Volo.Abp.*, 只写本模块调用的成员
+// 代替 ABP Framework (包源里没有 Volo.Abp.*), 只有本模块调用的成员
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Text.Json;
+using System.Threading.Tasks;
 using Microsoft.EntityFrameworkCore.Metadata.Builders;
+using Microsoft.Extensions.Caching.Distributed;
 using Microsoft.Extensions.DependencyInjection;
 using Volo.Abp.MultiTenancy;
 
@@ -11,13 +14,12 @@ namespace Volo.Abp
 {
     public static class Check
     {
-        public static T NotNull<T>(T value, string parameterName)
+        public static void NotNull(object value, string parameterName)
         {
             if (value == null)
             {
                 throw new ArgumentNullException(parameterName);
             }
-            return value;
         }
     }
 
@@ -59,7 +61,6 @@ namespace Volo.Abp.Modularity
         }
     }
 
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public class DependsOnAttribute : Attribute
     {
         public Type[] DependedTypes { get; }
@@ -105,6 +106,136 @@ namespace Volo.Abp.Modularity
                 sorted.Add(moduleType);
             }
             return sorted;
+        }
+    }
+}
+
+namespace Volo.Abp.Data
+{
+    public class ConnectionStringNameAttribute : Attribute
+    {
+        public string Name { get; }
+
+        public ConnectionStringNameAttribute(string name)
+        {
+            Name = name;
+        }
+    }
+
+    public interface IDataFilter
+    {
+        IDisposable Disable<TFilter>() where TFilter : class;
+
+        bool IsEnabled<TFilter>() where TFilter : class;
+    }
+
+    //每个 DI 作用域一份
+    public class DataFilter : IDataFilter
+    {
+        private readonly HashSet<Type> _disabled = new HashSet<Type>();
+
+        public IDisposable Disable<TFilter>() where TFilter : class
+        {
+            var changed = _disabled.Add(typeof(TFilter));
+            return new DisposeAction(() =>
+            {
+                if (changed)
+                {
+                    _disabled.Remove(typeof(TFilter));
+                }
+            });
+        }
+
+        public bool IsEnabled<TFilter>() where TFilter : class
+        {
+            return !_disabled.Contains(typeof(TFilter));
+        }
+    }
+}
+
+namespace Volo.Abp.MultiTenancy
+{
+    public interface IMultiTenant
+    {
+        Guid? TenantId { get; }
+    }
+
+    public interface ICurrentTenant
+    {
+        Guid? Id { get; }
+
+        IDisposable Change(Guid? id);
+    }
+
+    //每个 DI 作用域一份
+    public class CurrentTenant : ICurrentTenant
+    {
+        public Guid? Id { get; private set; }
+
+        public IDisposable Change(Guid? id)
+        {
+            var parentId = Id;
+            Id = id;
+            return new DisposeAction(() => Id = parentId);
+        }
+    }
+}
+
+namespace Volo.Abp.Caching
+{
+    public interface IDistributedCache<TCacheItem> where TCacheItem : class
+    {
+        Task<TCacheItem> GetAsync(string key);
+
+        Task SetAsync(string key, TCacheItem value, DistributedCacheEntryOptions options = null);
+
+        Task<TCacheItem> GetOrAddAsync(string key, Func<Task<TCacheItem>> factory);
+
+        Task RemoveAsync(string key);
+    }
+
+    //以 JSON 存在 Microsoft 的 IDistributedCache 里, 键按缓存项类型和当前租户分开
+    public class DistributedCache<TCacheItem> : IDistributedCache<TCacheItem> where TCacheItem : class
+    {
+        private readonly IDistributedCache _cache;
+        private readonly ICurrentTenant _currentTenant;
+
+        public DistributedCache(IDistributedCache cache, ICurrentTenant currentTenant)
+        {
+            _cache = cache;
+            _currentTenant = currentTenant;
+        }
+
+        private string NormalizeKey(string key)
+        {
+            return $"{typeof(TCacheItem).FullName}:{_currentTenant.Id}:{key}";
+        }
+
+        public async Task<TCacheItem> GetAsync(string key)
+        {
+            var bytes = await _cache.GetAsync(NormalizeKey(key));
+            return bytes == null ? null : JsonSerializer.Deserialize<TCacheItem>(bytes);
+        }
+
+        public async Task SetAsync(string key, TCacheItem value, DistributedCacheEntryOptions options = null)
+        {
+            await _cache.SetAsync(NormalizeKey(key), JsonSerializer.SerializeToUtf8Bytes(value), options ?? new DistributedCacheEntryOptions());
+        }
+
+        public async Task<TCacheItem> GetOrAddAsync(string key, Func<Task<TCacheItem>> factory)
+        {
+            var value = await GetAsync(key);
+            if (value == null)
+            {
+                value = await factory();
+                await SetAsync(key, value);
+            }
+            return value;
+        }
+
+        public async Task RemoveAsync(string key)
+        {
+            await _cache.RemoveAsync(NormalizeKey(key));
         }
     }
 }

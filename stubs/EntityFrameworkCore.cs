@@ -1,4 +1,4 @@
-// 代替 ABP Framework: 这里的包源没有 Volo.Abp.*, 只写本模块调用的成员
+// 代替 ABP Framework (包源里没有 Volo.Abp.*), 只有本模块调用的成员
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,7 +11,6 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Options;
 using Volo.Abp.Caching;
 using Volo.Abp.Data;
-using Volo.Abp.Domain.Repositories;
 using Volo.Abp.EntityFrameworkCore;
 using Volo.Abp.Modularity;
 using Volo.Abp.MultiTenancy;
@@ -137,10 +136,6 @@ namespace Volo.Abp.Domain.Repositories
 {
     public interface IRepository<TEntity, TKey> where TEntity : class
     {
-        Task<IQueryable<TEntity>> GetQueryableAsync();
-
-        Task<TEntity> FindAsync(Expression<Func<TEntity, bool>> predicate);
-
         Task<TEntity> GetAsync(TKey id);
 
         Task<TEntity> InsertAsync(TEntity entity);
@@ -194,17 +189,15 @@ namespace Volo.Abp.Domain.Repositories.EntityFrameworkCore
 
         public virtual async Task<TEntity> InsertAsync(TEntity entity)
         {
-            var dbContext = _dbContextProvider.GetDbContext();
-            dbContext.Set<TEntity>().Add(entity);
-            await dbContext.SaveChangesAsync();
+            _dbContextProvider.GetDbContext().Set<TEntity>().Add(entity);
+            await _dbContextProvider.GetDbContext().SaveChangesAsync();
             return entity;
         }
 
         public virtual async Task<TEntity> UpdateAsync(TEntity entity)
         {
-            var dbContext = _dbContextProvider.GetDbContext();
-            dbContext.Set<TEntity>().Update(entity);
-            await dbContext.SaveChangesAsync();
+            _dbContextProvider.GetDbContext().Set<TEntity>().Update(entity);
+            await _dbContextProvider.GetDbContext().SaveChangesAsync();
             return entity;
         }
     }
