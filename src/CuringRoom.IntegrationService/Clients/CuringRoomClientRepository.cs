@@ -38,7 +38,10 @@ namespace Zalvotia.Ics.CuringRoom.Clients
 
         public async Task RemoveCacheAsync(string deviceNo)
         {
-            await _cache.RemoveAsync(deviceNo);
+            using (CurrentTenant.Change(null))
+            {
+                await _cache.RemoveAsync(deviceNo);
+            }
         }
 
         /// <summary>
