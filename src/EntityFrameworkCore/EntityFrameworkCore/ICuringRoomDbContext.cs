@@ -7,7 +7,7 @@ using Volo.Abp.EntityFrameworkCore;
 
 namespace Zalvotia.Ics.CuringRoom.EntityFrameworkCore
 {
-    [ConnectionStringName("CuringRoom")]
+    [ConnectionStringName(CuringRoomDbProperties.ConnectionStringName)]
     public interface ICuringRoomDbContext : IEfCoreDbContext
     {
         /* Add DbSet properties for your Aggregate Roots / Entities here. */
